@@ -1,0 +1,8 @@
+using Xilium.CefGlue;
+
+namespace Kiwi.Platform.Cef.KiwiCef
+{
+    public class KiwiCefRequestHandler : CefRequestHandler
+    {
+    }
+}
