@@ -7,7 +7,6 @@ using System.Windows;
 using Kiwi.Platform.Barcode.Reader;
 using Kiwi.Platform.Cef.Exceptions;
 using Kiwi.Platform.Cef.RendererCef.Handlers;
-using Kiwi.Platform.Common.Files;
 using Kiwi.Platform.Common.Interfaces;
 using Kiwi.Platform.Configuration.Types.Settings;
 using Kiwi.Platform.Modules.Events;

@@ -1,0 +1,8 @@
+namespace Kiwi.Platform.Configuration.Enums.Paths
+{
+    public enum KnownFolder
+    {
+        Config,
+        Logs
+    }
+}
