@@ -1,0 +1,54 @@
+using System;
+using System.Threading;
+using Kiwi.Platform.Cef.KiwiCef;
+using Xunit;
+
+namespace Kiwi.Platform.Cef.Tests
+{
+    public class PoolTests
+    {
+        /// <summary>
+        /// A browser as the embedding program pools it.
+        /// </summary>
+        private class PooledBrowser : TestBrowser
+        {
+            public PooledBrowser() : base("about:blank", null)
+            {
+                CreateControl();
+                AddInstance(this);
+            }
+
+            public void Discard() => FreeInstance(this, false);
+
+            public static PooledBrowser TakeFree() => GetFreeInstance<PooledBrowser>();
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++)
+                Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void FreedBrowsersAreHandedOutAfterTwoSecondsOrClosedAndShutdownEndsWhenAllAreDisposed()
+        {
+            var recycled = new PooledBrowser();
+            var discarded = new PooledBrowser();
+            recycled.Free();
+            discarded.Discard();
+            Assert.Null(PooledBrowser.TakeFree());
+
+            Thread.Sleep(2100);
+            Assert.Same(recycled, PooledBrowser.TakeFree());
+            Assert.Null(PooledBrowser.TakeFree());
+
+            WaitFor(() => discarded.IsClosed);
+            Assert.True(discarded.IsClosed);
+            Assert.False(recycled.IsClosed);
+
+            recycled.Free();
+            Assert.True(KiwiCefWebBrowser.ShutdownAsync().Wait(TimeSpan.FromSeconds(20)));
+            Assert.True(recycled.IsClosed && recycled.IsDisposed);
+        }
+    }
+}
