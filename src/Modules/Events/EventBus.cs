@@ -12,7 +12,7 @@ namespace Kiwi.Platform.Modules.Events
     {
         public static EventBus Instance { get; } = new EventBus();
 
-        private readonly ISubject<object> _events = Subject.Synchronize(new Subject<object>());
+        private readonly Subject<object> _events = new Subject<object>();
 
         public void SendEvent<T>(string senderModule, string senderName, string senderVersion, T evt)
         {
