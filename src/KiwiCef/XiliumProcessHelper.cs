@@ -8,6 +8,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
     public static class XiliumProcessHelper
     {
         private static readonly object START_LOCK = new object();
+        private static bool _started;
 
         /// <summary>
         /// The logger that the process started CEF with.
@@ -21,8 +22,9 @@ namespace Kiwi.Platform.Cef.KiwiCef
         {
             lock (START_LOCK)
             {
-                if (Logger != null)
+                if (_started)
                     return;
+                _started = true;
                 Logger = logger;
 
                 var settings = GlobalSettings.Instance;
@@ -38,7 +40,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
 
                 CefRuntime.Load();
                 CefRuntime.Initialize(new CefMainArgs(Environment.GetCommandLineArgs()), new CefSettings(), app, IntPtr.Zero);
-                logger.Info(typeof(XiliumProcessHelper), "CEF byl inicializovan.");
+                logger?.Info(typeof(XiliumProcessHelper), "CEF byl inicializovan.");
             }
         }
     }
