@@ -47,7 +47,9 @@ namespace Kiwi.Platform.Cef.Tests
             Assert.False(recycled.IsClosed);
 
             recycled.Free();
-            Assert.True(KiwiCefWebBrowser.ShutdownAsync().Wait(TimeSpan.FromSeconds(20)));
+            var shutdown = KiwiCefWebBrowser.ShutdownAsync();
+            WaitFor(() => shutdown.IsCompleted);
+            Assert.True(shutdown.IsCompleted);
             Assert.True(recycled.IsClosed && recycled.IsDisposed);
         }
     }
