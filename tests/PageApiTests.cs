@@ -186,5 +186,12 @@ namespace Kiwi.Platform.Cef.Tests
                 Assert.Equal("style p { color: red; }", page.Eval("document.body.nodes.map(function(n) { return n.tag + ' ' + n.innerHTML; }).join()").GetStringValue());
             });
         }
+
+        [Fact]
+        public void PageDialogsAreConfirmedByTheKioskJsDialogHandler()
+        {
+            Pages.With("var answers = [confirm('Print the receipt?'), prompt('Name?', 'guest')]; alert('Paid'); answers.push('after alert');", page =>
+                Assert.Equal("[true,\"\",\"after alert\"]", page.Eval("JSON.stringify(answers)").GetStringValue()));
+        }
     }
 }

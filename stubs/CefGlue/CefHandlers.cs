@@ -1,6 +1,7 @@
 // Stand-in for Xilium.CefGlue's client and handler types (CEF): only the members that the project
-// overrides. The stand-in calls the life-span handler at close; the lock-down handlers answer user
-// actions that it has no page for; see README.md.
+// overrides. The stand-in calls the life-span handler at close and the JS dialog handler for a page's
+// alert, confirm and prompt; the other lock-down handlers answer user actions that it has no page
+// for; see README.md.
 using System.IO;
 
 namespace Xilium.CefGlue
@@ -9,7 +10,7 @@ namespace Xilium.CefGlue
     {
         protected virtual CefDownloadHandler GetDownloadHandler() => null;
 
-        protected virtual CefJSDialogHandler GetJSDialogHandler() => null;
+        protected internal virtual CefJSDialogHandler GetJSDialogHandler() => null;
 
         protected virtual CefRequestHandler GetRequestHandler() => null;
 
@@ -114,7 +115,7 @@ namespace Xilium.CefGlue
 
     public abstract class CefJSDialogHandler
     {
-        protected abstract bool OnJSDialog(CefBrowser browser, string originUrl, CefJSDialogType dialogType, string message_text, string default_prompt_text, CefJSDialogCallback callback, out bool suppress_message);
+        protected internal abstract bool OnJSDialog(CefBrowser browser, string originUrl, CefJSDialogType dialogType, string message_text, string default_prompt_text, CefJSDialogCallback callback, out bool suppress_message);
 
         protected abstract bool OnBeforeUnloadDialog(CefBrowser browser, string messageText, bool isReload, CefJSDialogCallback callback);
 
@@ -130,9 +131,18 @@ namespace Xilium.CefGlue
         Prompt
     }
 
+    /// <summary>Keeps what the handler answered, for the page that waits on the dialog.</summary>
     public sealed class CefJSDialogCallback
     {
-        public void Continue(bool success, string userInput) { }
+        internal bool Success { get; private set; }
+
+        internal string UserInput { get; private set; }
+
+        public void Continue(bool success, string userInput)
+        {
+            Success = success;
+            UserInput = userInput;
+        }
     }
 
     public abstract class CefUrlRequestClient

@@ -1,5 +1,6 @@
 // Stand-in for Xilium.CefGlue's V8 types (CEF): every load of a frame makes a new context, a Jint
-// engine in which every registered extension's JavaScript runs; see README.md.
+// engine in which every registered extension's JavaScript runs, with alert, confirm and prompt
+// answered by the client's JS dialog handler; see README.md.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -37,6 +38,11 @@ namespace Xilium.CefGlue
             _browser = browser;
             _frame = frame;
             Engine.SetValue("__native", new ClrFunction(Engine, "__native", CallNative));
+            foreach (var type in new[] { CefJSDialogType.Alert, CefJSDialogType.Confirm, CefJSDialogType.Prompt })
+            {
+                var name = type.ToString().ToLowerInvariant();
+                Engine.SetValue(name, new ClrFunction(Engine, name, (thisObject, arguments) => ShowDialog(type, arguments)));
+            }
             for (var i = 0; i < CefRuntime.Extensions.Count; i++)
             {
                 // A declaration "native function NAME(...);" calls the extension's handler with NAME.
@@ -84,6 +90,24 @@ namespace Xilium.CefGlue
                 }
             }
         }
+
+        /// <summary>
+        /// As CEF does, the client's JS dialog handler answers; with no handler, or one that returns
+        /// false, nothing is drawn and nobody answers.
+        /// </summary>
+        private JsValue ShowDialog(CefJSDialogType type, JsValue[] arguments)
+        {
+            var callback = new CefJSDialogCallback();
+            var handler = _browser.Client.GetJSDialogHandler();
+            var success = handler != null && handler.OnJSDialog(_browser, _frame.Url, type, TextArgument(arguments, 0), TextArgument(arguments, 1), callback, out _) && callback.Success;
+            if (type == CefJSDialogType.Alert)
+                return JsValue.Undefined;
+            if (type == CefJSDialogType.Confirm)
+                return success ? JsBoolean.True : JsBoolean.False;
+            return success ? new JsString(callback.UserInput ?? string.Empty) : JsValue.Null;
+        }
+
+        private static string TextArgument(JsValue[] arguments, int index) => index < arguments.Length && !arguments[index].IsUndefined() ? TypeConverter.ToString(arguments[index]) : string.Empty;
 
         private JsValue CallNative(JsValue thisObject, JsValue[] arguments)
         {
