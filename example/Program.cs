@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -8,13 +9,15 @@ using Kiwi.Platform.Common.Interfaces;
 using Kiwi.Platform.Configuration.Settings;
 using Kiwi.Platform.Modules.Events;
 using Kiwi.Platform.Modules.Events.Events;
+using Xilium.CefGlue;
 using Xilium.CefGlue.WindowsForms;
 
 namespace Kiwi.Platform.Cef.Example
 {
     /// <summary>
     /// The host's part: a window with one kiosk browser that loads the page given on the command
-    /// line (usage: KiwiExample.exe [page.html [identity]]), printing each event that the page raises.
+    /// line (usage: KiwiExample.exe [page.html [identity]]), printing each event that the page raises
+    /// and each message that reaches its client.
     /// </summary>
     internal static class Program
     {
@@ -69,7 +72,43 @@ namespace Kiwi.Platform.Cef.Example
 
         protected override CefWebClient CreateWebClient()
         {
-            return new KiwiCefWebClient(this, new[] { new BrowserIdentity(_identity, BrowserIdentity.MatchType.Exact) }, _logger);
+            return new ExampleClient(this, new[] { new BrowserIdentity(_identity, BrowserIdentity.MatchType.Exact) }, _logger);
+        }
+    }
+
+    internal class ExampleClient : KiwiCefWebClient
+    {
+        public ExampleClient(KiwiCefWebBrowser core, BrowserIdentity[] identities, INiceLogger logger) : base(core, identities, logger)
+        {
+        }
+
+        /// <summary>
+        /// Prints the message, its name and arguments, and hands it on.
+        /// </summary>
+        protected override bool OnProcessMessageReceived(CefBrowser browser, CefProcessId sourceProcess, CefProcessMessage message)
+        {
+            Console.WriteLine("Message: " + message.Name + "(" + string.Join(", ", Enumerable.Range(0, message.Arguments.Count).Select(i => Format(message.Arguments.GetValue(i)))) + ")");
+            return base.OnProcessMessageReceived(browser, sourceProcess, message);
+        }
+
+        private static string Format(CefValue value)
+        {
+            switch (value.GetValueType())
+            {
+                case CefValueType.Bool:
+                    return value.GetBool() ? "true" : "false";
+                case CefValueType.Int:
+                    return value.GetInt().ToString(CultureInfo.InvariantCulture);
+                case CefValueType.Double:
+                    return value.GetDouble().ToString(CultureInfo.InvariantCulture);
+                case CefValueType.String:
+                    return "'" + value.GetString() + "'";
+                case CefValueType.Dictionary:
+                    var dictionary = value.GetDictionary();
+                    return "{ " + string.Join(", ", dictionary.GetKeys().Select(k => k + ": " + Format(dictionary.GetValue(k)))) + " }";
+                default:
+                    return "null";
+            }
         }
     }
 }
