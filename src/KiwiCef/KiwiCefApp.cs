@@ -32,10 +32,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
                 commandLine.AppendSwitch("--disable-extensions");
             }
 
-            commandLine.AppendSwitch("--disable-web-security");
             commandLine.AppendSwitch("--disable-xframe-security");
-            commandLine.AppendSwitch("--allow-file-access");
-            commandLine.AppendSwitch("--allow-file-access-from-files");
 
             // webkitGetUserMedia - elements that have access to user media devices such as camera or microphone
             commandLine.AppendSwitch("--enable-media-stream");
