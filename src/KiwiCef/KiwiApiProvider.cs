@@ -65,7 +65,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
         }
         public void CreateTarget(string target)
         {
-            VerifyMethodAllowed(nameof(HideTarget));
+            VerifyMethodAllowed(nameof(CreateTarget));
 
             EventBus.Instance.SendEvent("KiwiApiProvider", "KiwiApiProvider", "1.0.0.0", new CreateTargetEvent(target));
         }
@@ -78,7 +78,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
 
         public void MoveTarget(string target, Point? location, Size? size)
         {
-            VerifyMethodAllowed(nameof(HideTarget));
+            VerifyMethodAllowed(nameof(MoveTarget));
 
             EventBus.Instance.SendEvent("KiwiApiProvider", "KiwiApiProvider", "1.0.0.0", new ShowTargetEvent(target, null, location, size));
         }
