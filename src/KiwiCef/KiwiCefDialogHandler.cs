@@ -13,8 +13,8 @@ namespace Kiwi.Platform.Cef.KiwiCef
                 callback.Dispose();
             }
 
-            // Show no dialog
-            return false;
+            // Show no dialog: the callback is already cancelled
+            return true;
         }
     }
 }
