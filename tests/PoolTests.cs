@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using Kiwi.Platform.Cef.KiwiCef;
 using Xunit;
 
@@ -41,6 +42,11 @@ namespace Kiwi.Platform.Cef.Tests
             Thread.Sleep(2100);
             Assert.Same(recycled, PooledBrowser.TakeFree());
             Assert.Null(PooledBrowser.TakeFree());
+
+            // Its owner disposes one browser while another is in use: the pool goes on.
+            var disposed = new PooledBrowser();
+            Assert.True(Task.Run(() => disposed.Dispose()).Wait(5000));
+            Assert.False(KiwiCefWebBrowser.IsShuttingDown);
 
             WaitFor(() => discarded.IsClosed);
             Assert.True(discarded.IsClosed);

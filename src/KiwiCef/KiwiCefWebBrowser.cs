@@ -112,7 +112,16 @@ namespace Kiwi.Platform.Cef.KiwiCef
                         .ToArray();
                 }
                 foreach (var freeBrowser in freesToClose)
+                {
+                    lock (MANAGED_INSTANCES_LOCK)
+                    {
+                        // A browser that GetFreeInstance handed out since the copy stays open.
+                        if (freeBrowser.FreedTime == null)
+                            continue;
+                        MANAGED_INSTANCES.Remove(freeBrowser);
+                    }
                     freeBrowser.Close(true);
+                }
 
                 if (IsShuttingDown == false)
                 {
@@ -221,7 +230,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
 
         private void CloseBrowser(bool force)
         {
-            base.Dispose(force);
+            base.Dispose(true);
         }
 
         protected void MarkFree()
@@ -256,13 +265,15 @@ namespace Kiwi.Platform.Cef.KiwiCef
 
         protected override void Dispose(bool disposing)
         {
-            // Disposal waits on the cleanup thread, so doing it on the main thread could block the
-            // UI.
+            // Disposal closes the browser, which can be slow, so doing it on the main thread could
+            // block the UI.
             Defensive.VerifyNotMainThread();
             base.Dispose(disposing);
-            // Disposing any single browser starts a shutdown of the whole pool and blocks until
-            // the cleanup thread exits.
-            ShutdownAsync()?.Wait();
+            // Disposing a browser takes only it out of the pool; the pool ends with ShutdownAsync.
+            lock (MANAGED_INSTANCES_LOCK)
+            {
+                MANAGED_INSTANCES.Remove(this);
+            }
         }
 
         protected virtual void OnFreed()
