@@ -81,7 +81,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 {
                     exception = "Empty or unknown method, wrong parameters count or wrong parameters type.";
                     returnValue = CefV8Value.CreateNull();
-                    return false;
+                    return true;
                 }
 
                 exception = null;
@@ -96,7 +96,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 if (!arguments[1].IsFunction)
                 {
                     exception = "Param 1 must be a function";
-                    return false;
+                    return true;
                 }
                 var callback = new V8Function(arguments[1], CefV8Context.GetCurrentContext());
 
@@ -136,7 +136,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 _logger?.Error(this, e);
                 returnValue = CefV8Value.CreateUndefined();
                 exception = e.Message;
-                return false;
+                return true;
             }
         }
 
