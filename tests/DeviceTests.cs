@@ -94,6 +94,10 @@ namespace Kiwi.Platform.Cef.Tests
                     Assert.Equal("hello", Encoding.ASCII.GetString(read));
 
                     Assert.Throws<InvalidOperationException>(() => page.Eval("kiwi.comPort()"));
+                    // A write that fails after the port opened still closes the port.
+                    var handles = Directory.GetFiles("/proc/self/fd").Length;
+                    Assert.Throws<InvalidOperationException>(() => page.Eval("kiwi.comPort(1, '/tmp/kiwi-com')"));
+                    Assert.Equal(handles, Directory.GetFiles("/proc/self/fd").Length);
                     Assert.Throws<InvalidOperationException>(() => page.Eval("kiwi.comPort('hello', '/tmp/no-such-port')"));
                 });
             }

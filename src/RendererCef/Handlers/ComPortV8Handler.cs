@@ -24,7 +24,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
             }
 
             logger.Debug(typeof(ComPortV8Handler), "Picking the lowest COM port from: " + string.Join(", ", portNames));
-            int port = portNames
+            int? port = portNames
                 .Where(portName => portName.StartsWith("COM"))
                 .Select(portName => portName.Substring(3))
                 .Select(portNoStr =>
@@ -34,9 +34,10 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                     return no;
                 })
                 .Where(no => no > 0)
+                .Select(no => (int?)no)
                 .Min();
 
-            return $"COM{port}";
+            return port == null ? null : $"COM{port}";
         }
 
         #region Overrides of V8Handler
@@ -56,7 +57,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 {
                     exception = "No message specified";
                     returnValue = CefV8Value.CreateBool(false);
-                    return false;
+                    return true;
                 }
                 string message = arguments[0].GetStringValue();
 
@@ -98,10 +99,12 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 }
 
                 _logger.Debug(this, $"Writing message '{message}' to {port} ({speed}, {parity}, {databits}, {stopBits})");
-                var serialPort = new SerialPort(port, speed, parity, databits, stopBits);
-                serialPort.Open();
-                serialPort.Write(message);
-                serialPort.Close();
+                using (var serialPort = new SerialPort(port, speed, parity, databits, stopBits))
+                {
+                    serialPort.Open();
+                    serialPort.Write(message);
+                    serialPort.Close();
+                }
                 returnValue = CefV8Value.CreateBool(true);
                 exception = null;
                 return true;
@@ -111,7 +114,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 _logger.Warning(this, ex);
                 exception = ex.Message;
                 returnValue = CefV8Value.CreateBool(false);
-                return false;
+                return true;
             }
         }
 
