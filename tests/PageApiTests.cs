@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Forms;
 using Kiwi.Platform.Cef.KiwiCef;
@@ -168,6 +169,17 @@ namespace Kiwi.Platform.Cef.Tests
                 Assert.Equal(new[] { "line 1" }, File.ReadAllLines(file));
                 Assert.Contains("INFO\tLogExtension\t42", TestBrowser.LOG.ToString());
                 Assert.Throws<InvalidOperationException>(() => page.Eval("kiwi.createLog('../x').writeLine('x')"));
+
+                // A write that fails, here on a thread that then ends, leaves the file free for the next writer.
+                var retried = Confman.PathDirectory.GetFolderPath(KnownFolder.Logs, "page-retry.log");
+                File.Delete(retried);
+                Directory.CreateDirectory(retried);
+                var failing = new Thread(() => Assert.Throws<InvalidOperationException>(() => page.Eval("kiwi.createLog('page-retry.log').writeLine('lost')")));
+                failing.Start();
+                failing.Join();
+                Directory.Delete(retried);
+                page.Eval("kiwi.createLog('page-retry.log').writeLine('kept')");
+                Assert.Equal(new[] { "kept" }, File.ReadAllLines(retried));
             });
         }
 

@@ -9,7 +9,7 @@ using Kiwi.Platform.Configuration.Enums.Paths;
 
 namespace Kiwi.Platform.Cef.RendererCef.V8Extensions.LogExtension
 {
-    internal class LineLogger : ILineLogger
+    internal class LineLogger : ILineLogger, IDisposable
     {
         #region Private Fields
 
@@ -41,12 +41,27 @@ namespace Kiwi.Platform.Cef.RendererCef.V8Extensions.LogExtension
         public void WriteLine(string line)
         {
             _mutex.WaitOne();
-            using (var fs = new FileStream(_filename, FileMode.Append, FileAccess.Write, FileShare.Read))
-            using (var sw = new StreamWriter(fs, Encoding.Unicode))
+            try
             {
-                sw.WriteLine(line);
+                using (var fs = new FileStream(_filename, FileMode.Append, FileAccess.Write, FileShare.Read))
+                using (var sw = new StreamWriter(fs, Encoding.Unicode))
+                {
+                    sw.WriteLine(line);
+                }
             }
-            _mutex.ReleaseMutex();
+            finally
+            {
+                _mutex.ReleaseMutex();
+            }
+        }
+
+        #endregion
+
+        #region Implementation of IDisposable
+
+        public void Dispose()
+        {
+            _mutex.Dispose();
         }
 
         #endregion

@@ -112,6 +112,7 @@ namespace Kiwi.Platform.Cef.RendererCef.V8Extensions.LogExtension
 
                     var logger = LookupLogger(filename);
                     logger.WriteLine(lineAsString);
+                    (logger as IDisposable)?.Dispose();
                     exception = null;
                     return true;
                 }
@@ -119,7 +120,7 @@ namespace Kiwi.Platform.Cef.RendererCef.V8Extensions.LogExtension
                 {
                     _logger?.Error(this, ex);
                     exception = ex.Message;
-                    return false;
+                    return true;
                 }
             }
 
