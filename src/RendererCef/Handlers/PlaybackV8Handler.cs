@@ -10,6 +10,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
     internal class PlaybackV8Handler : SendMessageV8Handler
     {
         private readonly CallbackList _callbackList = new CallbackList();
+        private long _referenceCount;
 
         public PlaybackV8Handler(INiceLogger logger) : base(logger) { }
 
@@ -44,8 +45,9 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 var frame = context.GetFrame();
                 var browser = context.GetBrowser();
 
-                // Construct reference ID that can be used to distinguish medium between other playback events
-                var referenceId = "D" + System.DateTime.Now.Ticks;
+                // Construct reference ID that can be used to distinguish medium between other playback events;
+                // the count keeps two requests within one clock tick apart
+                var referenceId = "D" + System.DateTime.Now.Ticks + "_" + System.Threading.Interlocked.Increment(ref _referenceCount);
 
                 var urlSegment = string.Empty;
                 if (arguments.Length >= 1 && arguments[0].IsString)
