@@ -28,7 +28,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                     return;
                 }
 
-                if (arg0 != null)
+                if (!string.IsNullOrEmpty(arg0))
                 {
                     PurgeSelectedPrintQueue(arg0);
                     return;
@@ -68,10 +68,12 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 {
                     using (var pq = new PrintQueue(printServer, printerName, PrintSystemDesiredAccess.UsePrinter))
                     {
-                        var pqjic = pq.GetPrintJobInfoCollection();
-                        foreach (PrintSystemJobInfo pji in pqjic)
+                        using (var pqjic = pq.GetPrintJobInfoCollection())
                         {
-                            pji.Cancel();
+                            foreach (PrintSystemJobInfo pji in pqjic)
+                            {
+                                pji.Cancel();
+                            }
                         }
                     }
                 }
