@@ -113,7 +113,9 @@ namespace Xilium.CefGlue
         {
             var handler = CefRuntime.Extensions[(int)arguments[0].AsNumber()].Item3;
             var values = arguments.Skip(3).Select(a => new CefV8Value(a)).ToArray();
-            handler.Execute(arguments[1].AsString(), new CefV8Value(arguments[2]), values, out var returnValue, out var exception);
+            // As in CEF, a call that the handler does not report handled gives undefined and no error.
+            if (!handler.Execute(arguments[1].AsString(), new CefV8Value(arguments[2]), values, out var returnValue, out var exception))
+                return JsValue.Undefined;
             if (exception != null)
                 throw new JavaScriptException(Engine.Intrinsics.Error, exception);
             return returnValue?.Value ?? JsValue.Undefined;
