@@ -144,7 +144,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
                 case CefValueType.Dictionary:
                     // Nested dictionaries are converted to the target type through reflection,
                     // because the generic ConvertDictionary needs its type known at compile time.
-                    result = ConvertDictionary2(value.GetDictionary(), dictionaryTargetType);
+                    result = ConvertDictionaryToTargetType(value.GetDictionary(), dictionaryTargetType);
                     break;
                 case CefValueType.Double:
                     result = value.GetDouble();
@@ -165,7 +165,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
             return result;
         }
 
-        protected static object ConvertDictionary2(CefDictionaryValue cefDictionaryValue, Type targetType)
+        protected static object ConvertDictionaryToTargetType(CefDictionaryValue cefDictionaryValue, Type targetType)
         {
             // The name lookup must match the name and non-public static binding of
             // ConvertDictionary. Renaming or changing its access makes GetMethod return null.
