@@ -40,7 +40,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
 
 		#endregion
 
-		#region Construtors
+		#region Constructors
 
 		public KiwiCefLifeSpanHandler(KiwiCefWebBrowser core, INiceLogger logger)
             : base(core)
@@ -89,11 +89,11 @@ namespace Kiwi.Platform.Cef.KiwiCef
                 int PhysicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.Desktopvertres);
                 int LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.Vertres);
 
-                double ScreenScalingFactor2 = (double)PhysicalScreenHeight / (double)LogicalScreenHeight;
+                double ScreenHeightScalingFactor = (double)PhysicalScreenHeight / LogicalScreenHeight;
 
-                if (ScreenScalingFactor != ScreenScalingFactor2 && ScreenScalingFactor == 1 && ScreenScalingFactor2 > 1)
+                if (ScreenScalingFactor != ScreenHeightScalingFactor && ScreenScalingFactor == 1 && ScreenHeightScalingFactor > 1)
                 {
-                    return ScreenScalingFactor2;
+                    return ScreenHeightScalingFactor;
                 }
 			}
 

@@ -40,8 +40,7 @@ namespace Kiwi.Platform.Cef.KiwiCef
             get
             {
                 // A closed browser always reports ToBeDisposed, even if the flag was never set.
-                var forDisposition = _toBeDisposed || IsClosed;
-                return forDisposition;
+                return _toBeDisposed || IsClosed;
             }
             private set
             {
