@@ -22,7 +22,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
         private const string ON_TEST = "test";
         private const string ON_SYSTEM_ACTIVE = "systemactive";
         private const string ON_BARCODE_SCANNED = "barcodescanned";
-        private const string ON_VISUAL_CONTROLLER_SETTINGS_APPLIED = "settingsapplying";
+        private const string ON_VISUAL_CONTROLLER_SETTINGS_APPLYING = "settingsapplying";
 
         private const string MESSAGE_HOOK_UP_BARCODE_READER = "hookUpBarcodeReader";
         private const string MESSAGE_HOOK_DOWN_BARCODE_READER = "hookDownBarcodeReader";
@@ -54,7 +54,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
 
         public void OnSettingsApplying()
         {
-            InvokeCallbacks(ON_VISUAL_CONTROLLER_SETTINGS_APPLIED);
+            InvokeCallbacks(ON_VISUAL_CONTROLLER_SETTINGS_APPLYING);
         }
 
         #endregion
@@ -75,7 +75,6 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
             {
                 var context = CefV8Context.GetCurrentContext();
                 var browser = context.GetBrowser();
-                context.GetFrame();
 
                 if (name == null || (!name.Equals(METHOD_ON) && !name.Equals(METHOD_OFF)) || arguments.Length != 2 || !arguments[0].IsString || (!arguments[1].IsString && !arguments[1].IsFunction))
                 {
@@ -90,7 +89,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                 string callbackId = arguments[0].GetStringValue()?.ToLowerInvariant();
                 if (callbackId != null && callbackId.StartsWith(METHOD_ON))
                 {
-                    callbackId = callbackId.Substring(2);
+                    callbackId = callbackId.Substring(METHOD_ON.Length);
                 }
 
                 if (!arguments[1].IsFunction)

@@ -61,12 +61,12 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
 
                 if (arguments.Length >= 3 && arguments[2].IsObject)
                 {
-                    var event3Arg = arguments[2];
+                    var options = arguments[2];
 
                     // Register callback for playback finished
-                    if (event3Arg.GetKeys().Contains("onFinished") && event3Arg.GetValue("onFinished").IsFunction)
+                    if (options.GetKeys().Contains("onFinished") && options.GetValue("onFinished").IsFunction)
                     {
-                        var callback = new V8Function(event3Arg.GetValue("onFinished"), CefV8Context.GetCurrentContext());
+                        var callback = new V8Function(options.GetValue("onFinished"), CefV8Context.GetCurrentContext());
                         _callbackList.Add(referenceId, callback);
                     }
                 }
