@@ -101,20 +101,20 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
 
             try
             {
-                var possibility = arguments[0].GetStringValue();
+                var sensor = arguments[0].GetStringValue();
                 bool status;
-				if (possibility == "printerOnline")
+				if (sensor == "printerOnline")
 					status = PrinterStatus?.GetPrinterOnline() ?? false;
-				else if (possibility == "isPrinting")
+				else if (sensor == "isPrinting")
 					status = false;
 				else
-					status = PrinterStatus?.GetStatus(possibility) ?? false;
+					status = PrinterStatus?.GetStatus(sensor) ?? false;
 
                 returnValue = CefV8Value.CreateBool(status);
                 exception = null;
                 return true;
             }
-            catch (System.DllNotFoundException e)
+            catch (DllNotFoundException e)
             {
                 _logger?.Warning(this, "V OS chybi ovladace potrebne k nacteni stavu tiskarny.");
                 returnValue = CefV8Value.CreateUndefined();

@@ -19,7 +19,7 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
 
         protected override bool Execute(string name, CefV8Value obj, CefV8Value[] arguments, out CefV8Value returnValue, out string exception)
         {
-            var arg0 = arguments.Length > 0 ? arguments[0]?.GetStringValue() : null;
+            var printerSubstring = arguments.Length > 0 ? arguments[0]?.GetStringValue() : null;
             Task.Factory.StartNew(() =>
             {
                 if (arguments.Length < 1)
@@ -28,9 +28,9 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
                     return;
                 }
 
-                if (!string.IsNullOrEmpty(arg0))
+                if (!string.IsNullOrEmpty(printerSubstring))
                 {
-                    PurgeSelectedPrintQueue(arg0);
+                    PurgeSelectedPrintQueue(printerSubstring);
                     return;
                 }
 
@@ -66,13 +66,13 @@ namespace Kiwi.Platform.Cef.RendererCef.Handlers
             {
                 using (var printServer = new PrintServer())
                 {
-                    using (var pq = new PrintQueue(printServer, printerName, PrintSystemDesiredAccess.UsePrinter))
+                    using (var printQueue = new PrintQueue(printServer, printerName, PrintSystemDesiredAccess.UsePrinter))
                     {
-                        using (var pqjic = pq.GetPrintJobInfoCollection())
+                        using (var printJobs = printQueue.GetPrintJobInfoCollection())
                         {
-                            foreach (PrintSystemJobInfo pji in pqjic)
+                            foreach (PrintSystemJobInfo printJob in printJobs)
                             {
-                                pji.Cancel();
+                                printJob.Cancel();
                             }
                         }
                     }
