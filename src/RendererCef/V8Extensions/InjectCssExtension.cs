@@ -8,7 +8,7 @@ namespace Kiwi.Platform.Cef.RendererCef.V8Extensions
 
         public string Name
         {
-            get { return "Ext_" + "InjectCssExtension"; }
+            get { return "Ext_InjectCssExtension"; }
         }
 
         public string Javascript
@@ -25,7 +25,7 @@ namespace Kiwi.Platform.Cef.RendererCef.V8Extensions
                                         node.innerHTML = cssCode;
                                         document.body.appendChild(node);
                                       };
-" + @"                                    })();";
+                                    })();";
             }
         }
 
